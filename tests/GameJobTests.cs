@@ -125,8 +125,9 @@ public class GameJobTests : GameTest
     }
 
     [Fact]
-    public void ATwoPlayerMatchReplaysAPointBothMissedAndIsWonByPlayer2()
+    public void ATwoPlayerMatchReplaysAPointBothMissedAndIsWonByPlayer2WithNoVibrationWhenItIsOff()
     {
+        new SavedSettingsManager().Vibrate = false;
         StartGame();
         Click("Play2PlayerButton");
         Assert.Equal("Select players", Instruction);
@@ -146,6 +147,7 @@ public class GameJobTests : GameTest
             Tap(true);
         }
         RunUntil(() => Instruction == "PLAYER 2 WINS!");
+        Assert.DoesNotContain("[vibrate]", Output);
         Assert.True(Lit(Game.Player2_Badge3));
         Assert.False(Lit(Game.Player1_Badge1));
         Assert.True(new SavedSettingsManager().Is1PlayerFirstTimePlay);
@@ -174,13 +176,18 @@ public class GameJobTests : GameTest
         }
         Assert.Equal("READY...", Instruction);
         float ready = Time.time;
+        Run(0.5f);
+        int before = Output.Length;
         Tap(true);
+        Assert.Equal(before, Output.Length);
         RunUntil(() => Instruction == "DRAW!");
         Assert.Equal(3, Time.time - ready, 1);
         Tap(false);
         Assert.Equal("DRAW!", Instruction);
         Tap(true);
+        before = Output.Length;
         Tap(true);
+        Assert.Equal(before, Output.Length);
         Run(2.05f);
 
         Assert.True(Lit(Game.Player1_Badge1));

@@ -151,11 +151,14 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// A message prints on one line.
+    /// </summary>
     public static class Debug
     {
         public static void Log(object message)
         {
-            Host.Print("log", Convert.ToString(message));
+            Host.Print("log", string.Join(" ", Convert.ToString(message).Split('\n', StringSplitOptions.RemoveEmptyEntries)));
         }
     }
 }
