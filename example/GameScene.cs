@@ -54,7 +54,7 @@ public class GameScene
 
         m.Badges = Make("Badges", null);
         m.Props = Make("Props", null);
-        m.DogAnimator = Make("Dog", m.Props).AddComponent<Animator>();
+        m.DogAnimator = Make("DogAnimator", m.Props).AddComponent<Animator>();
         GameObject tumbleweed = Make("Tumbleweed", m.Props);
         TumbleweedAnimationManager tumbleweedManager = tumbleweed.AddComponent<TumbleweedAnimationManager>();
         tumbleweedManager.TumbleweedAnimator = tumbleweed.AddComponent<Animator>();

@@ -136,7 +136,7 @@ namespace UnityEngine
             pendingMouseDown = false;
             pendingKey = KeyCode.None;
 
-            scripts.RemoveAll(script => script.gameObject.destroyed);
+            scripts.RemoveAll(script => script.gameObject.destroyed || !script.gameObject.components.Contains(script));
             List<MonoBehaviour> active = scripts.Where(script => script.gameObject.activeInHierarchy).ToList();
             foreach (MonoBehaviour script in active.Where(script => !script.started))
             {
