@@ -532,6 +532,7 @@ public class MainManager : MonoBehaviour
 
     public void OKButton_Click()
     {
+        OKButton.interactable = false;
         buttonClickAction = OKButtonActions;
         StartCoroutine(ButtonClick(OKButton));
     }
@@ -864,6 +865,7 @@ public class MainManager : MonoBehaviour
         Player1LabelText.gameObject.SetActive(false);
         Player2LabelText.gameObject.SetActive(false);
         OKButton.gameObject.SetActive(false);
+        OKButton.interactable = true;
 
         // Players are only shown when menu is not shown
         ShowPlayers(false);

@@ -9,7 +9,7 @@ public class ShakeOnTrigger : MonoBehaviour
 		_shakeInstance = EZCameraShake.CameraShaker.Instance.StartShake(2,15,2);
 		// Fade out at once so the shake stays silent until the player enters the trigger.
 		_shakeInstance.StartFadeOut(0);
-		_shakeInstance.DeleteOnInactive = true;
+		_shakeInstance.DeleteOnInactive = false;
 	}
 
 	void OnTriggerEnter(Collider c)

@@ -47,7 +47,7 @@ public class CameraShakeTests : GameTest
     }
 
     [Fact]
-    public void ShakeOnTriggerShakesOnlyWhileThePlayerIsInsideAndIsRemovedOnceFadedOut()
+    public void ShakeOnTriggerShakesOnlyWhileThePlayerIsInsideEachTimeTheyEnter()
     {
         GameObject trigger = new GameObject("Trigger", typeof(ShakeOnTrigger));
         Collider other = new GameObject("Rock", typeof(Collider)).GetComponent<Collider>();
@@ -70,7 +70,7 @@ public class CameraShakeTests : GameTest
 
         trigger.SendMessage("OnTriggerEnter", player);
         Run(1);
-        Assert.True(AtRest);
+        Assert.False(AtRest);
     }
 
     [Fact]

@@ -40,7 +40,9 @@ public class GameJobTests : GameTest
         Click("Play1PlayerButton");
         Assert.Equal("Select player", Instruction);
         Click("Player1SelectNextCharacterButton");
-        Click("OKButton");
+        Scene.Click("OKButton");
+        Assert.Equal("OKButton is not interactable", Scene.Click("OKButton"));
+        Run(0.3f);
         RunUntil(() => Instruction == "READY...");
         float ready = Time.time;
         Assert.Equal("You", Game.Player1LabelText.text);
@@ -71,6 +73,8 @@ public class GameJobTests : GameTest
         Assert.Contains(Game.Player1SpeechText.text, CowgirlPhrases);
         Tap(false);
         Assert.True(OnMenu);
+        Click("Play1PlayerButton");
+        Click("OKButton");
     }
 
     [Fact]
