@@ -32,13 +32,10 @@ namespace EZCameraShake
 		void Update()
 		{
 			Vector3 shake = new Vector3();
-			// A shake that turns inactive here is dropped; one that was already still is kept so
-			// that it can fade in again.
 			foreach (CameraShakeInstance instance in shakes.ToArray())
 			{
-				bool wasActive = instance.CurrentState != CameraShakeState.Inactive;
 				shake += instance.UpdateShake(Time.deltaTime);
-				if (wasActive && instance.CurrentState == CameraShakeState.Inactive && instance.DeleteOnInactive)
+				if (instance.CurrentState == CameraShakeState.Inactive && instance.DeleteOnInactive)
 					shakes.Remove(instance);
 			}
 
