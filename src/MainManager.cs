@@ -1133,7 +1133,7 @@ public class MainManager : MonoBehaviour
                 subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 Player1HighlightImage.gameObject.SetActive(true);
-                StartCoroutine(AnimatePlayer1HighlightImate());
+                StartCoroutine(AnimatePlayer1HighlightImage());
                 break;
             case TutorialState.Intro5:
                 instructionTextFadeInCoroutine = FadeInText(InstructionText, "Warning: Draw before the dog barks and you will miss. You only get one shot!", 0.5f);
@@ -1181,7 +1181,7 @@ public class MainManager : MonoBehaviour
         }        
     }
 
-    private IEnumerator AnimatePlayer1HighlightImate()
+    private IEnumerator AnimatePlayer1HighlightImage()
     {
         // The loop stops by itself once the tutorial leaves Intro4. Alpha swings between 0 and
         // 0.4, each rise taking 0.8 s at a rate of 0.5.
