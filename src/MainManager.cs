@@ -1109,36 +1109,36 @@ public class MainManager : MonoBehaviour
         {
             case TutorialState.Intro1:
                 ResetScores();
-                instructionTextFadeInCoroutine =  FadeInText(InstructionText, "You have been challenged to a water pistol duel", 0.5f);
+                instructionTextFadeInCoroutine =  FadeInText(InstructionText, "You have been challenged to a water pistol duel", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
                 SubInstructionText.gameObject.SetActive(true);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);                
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);                
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 break;
             case TutorialState.Intro2:
-                instructionTextFadeInCoroutine = FadeInText(InstructionText, "The fastest draw wins", 0.5f);
+                instructionTextFadeInCoroutine = FadeInText(InstructionText, "The fastest draw wins", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 break;
             case TutorialState.Intro3:
-                instructionTextFadeInCoroutine = FadeInText(InstructionText, "The loser gets drenched!", 0.5f);
+                instructionTextFadeInCoroutine = FadeInText(InstructionText, "The loser gets drenched!", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 break;
             case TutorialState.Intro4:
-                instructionTextFadeInCoroutine = FadeInText(InstructionText, "When the dog barks, click ANYWHERE on your side of the screen", 0.5f);
+                instructionTextFadeInCoroutine = FadeInText(InstructionText, "When the dog barks, click ANYWHERE on your side of the screen", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 Player1HighlightImage.gameObject.SetActive(true);
                 StartCoroutine(AnimatePlayer1HighlightImage());
                 break;
             case TutorialState.Intro5:
-                instructionTextFadeInCoroutine = FadeInText(InstructionText, "Warning: Draw before the dog barks and you will miss. You only get one shot!", 0.5f);
+                instructionTextFadeInCoroutine = FadeInText(InstructionText, "Warning: Draw before the dog barks and you will miss. You only get one shot!", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 Player1HighlightImage.gameObject.SetActive(false);
                 break;
@@ -1169,10 +1169,10 @@ public class MainManager : MonoBehaviour
                 StartCoroutine(IncrementPlayer1Score());
                 break;
             case TutorialState.PlayerScoreIncremented:
-                instructionTextFadeInCoroutine = FadeInText(InstructionText, "Excellent!", 0.5f);
+                instructionTextFadeInCoroutine = FadeInText(InstructionText, "Excellent!", TutorialFadeInIntervalSeconds);
                 StartCoroutine(instructionTextFadeInCoroutine);
                 SubInstructionText.gameObject.SetActive(true);
-                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", 0.5f);
+                subInstructionTextFadeInCoroutine = FadeInText(SubInstructionText, "Click anywhere to continue", TutorialFadeInIntervalSeconds);
                 StartCoroutine(subInstructionTextFadeInCoroutine);
                 break;
             case TutorialState.Exit:

@@ -152,9 +152,9 @@ public class SavedSettingsManager
         music = Convert.ToBoolean(PlayerPrefs.GetInt("Music", 1));
         soundEffects = Convert.ToBoolean(PlayerPrefs.GetInt("SoundEffects", 1));
         vibrate = Convert.ToBoolean(PlayerPrefs.GetInt("Vibrate", 1));
-        playerLastDraw1Seconds = PlayerPrefs.GetFloat("PlayerLastDraw1Seconds", 0.8f);
-        playerLastDraw2Seconds = PlayerPrefs.GetFloat("PlayerLastDraw2Seconds", 0.8f);
-        playerLastDraw3Seconds = PlayerPrefs.GetFloat("PlayerLastDraw3Seconds", 0.8f);
+        playerLastDraw1Seconds = PlayerPrefs.GetFloat("PlayerLastDraw1Seconds", DrawManager.DefaultBotLastDrawSeconds);
+        playerLastDraw2Seconds = PlayerPrefs.GetFloat("PlayerLastDraw2Seconds", DrawManager.DefaultBotLastDrawSeconds);
+        playerLastDraw3Seconds = PlayerPrefs.GetFloat("PlayerLastDraw3Seconds", DrawManager.DefaultBotLastDrawSeconds);
         playerWonLastDraw = Convert.ToBoolean(PlayerPrefs.GetInt("PlayerWonLastDraw", 0));
         is1PlayerFirstTimePlay = Convert.ToBoolean(PlayerPrefs.GetInt("Is1PlayerFirstTimePlay", 1));
         player1Character = PlayerPrefs.GetInt("Player1Character", 0);
