@@ -359,8 +359,7 @@ public class MainManager : MonoBehaviour
         emailBody = emailBody.Replace("<DeviceOperatingSystem>", UnityEngine.SystemInfo.operatingSystem);
         emailBody = emailBody.Replace("<GameVersion>", Version);
 
-        var subject = FeedbackEmailSubject;
-        var urlPath = string.Format("mailto:{0}?subject={1}&body={2}", FeedbackEmailAddress, subject, emailBody);
+        var urlPath = string.Format("mailto:{0}?subject={1}&body={2}", FeedbackEmailAddress, FeedbackEmailSubject, emailBody);
         Application.OpenURL(urlPath);
     }
 
