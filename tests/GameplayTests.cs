@@ -3,9 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game's jobs, played through MainManager in the example's scene as a player would.
+/// Each part of the game, played through MainManager in the example's scene as a player would.
 /// </summary>
-public class GameJobTests : GameTest
+public class GameplayTests : GameTest
 {
     private static readonly string[] CowgirlPhrases =
     {
